@@ -83,7 +83,7 @@ namespace BrideLio.Tests
             Assert.Equal("all", FendelorMediaHelper.GetAllowedMessageExtensions(" "));
             Assert.Equal("jpg | png", FendelorMediaHelper.GetAllowedMessageExtensions(", jpg, png,"));
             Assert.Equal("all", FendelorMediaHelper.GetAllowedMessageMediaTypes(null));
-            Assert.Equal("Folder | File", FendelorMediaHelper.GetAllowedMessageMediaTypes("1031,1033"));
+            Assert.Equal("Folder | File", FendelorMediaHelper.GetAllowedMessageMediaTypes(",1031,1033,"));
             Assert.Equal("You can only select a folder.", FendelorMediaHelper.GetAllowedMessageFolder());
             Assert.Equal("You cannot create a media of the type Folder under a type of Image.  Please select another Media Type or Location.",
                 FendelorMediaHelper.GetAllowedMessageStructure(TestSite.Media(1051), 1031));

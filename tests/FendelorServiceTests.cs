@@ -17,6 +17,14 @@ namespace BrideLio.Tests
             new FendelorPickerView();
         }
 
+        /// <summary>
+        /// Each call comes from a signed-in user unless the test sets another request
+        /// </summary>
+        public FendelorServiceTests()
+        {
+            TestSite.SetRequest(true);
+        }
+
         private static string GetInitNodes(string treeType, string nodeKey)
         {
             Dictionary<string, string> data = new FendelorService().GetInitBrideLioData("media", treeType, false, true, TreeDialogModes.locallink, null, nodeKey);
@@ -47,12 +55,15 @@ namespace BrideLio.Tests
         }
 
         [Fact]
-        public void GetInitBrideLioDataIsRefusedWithoutUser()
+        public void ServiceIsRefusedWithoutUser()
         {
             TestSite.SetRequest(false, 1050);
 
             Exception error = Assert.Throws<Exception>(() => GetInitNodes("FendelorMediaTree", "1000"));
             Assert.Contains("Client authorization failed", error.Message);
+            Assert.Throws<Exception>(() => m_Service.GetPickerData(1050, "jpg", ""));
+            Assert.Throws<Exception>(() => m_Service.CheckCreateData(1051, 1031));
+            Assert.Throws<Exception>(() => m_Service.GetEditorData(1051, "", "", 80, 80));
         }
 
         [Fact]

@@ -292,7 +292,7 @@ namespace BrideLio
             }
             string allMediaTypesAllowed = String.Empty;
 
-            string[] mediaTypes = allowedMediaTypes.Split(',');
+            string[] mediaTypes = allowedMediaTypes.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string mediaType in mediaTypes)
             {
                 var mt = new MediaType(Convert.ToInt32(mediaType));

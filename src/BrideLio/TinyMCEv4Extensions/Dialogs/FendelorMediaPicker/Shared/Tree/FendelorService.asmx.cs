@@ -82,6 +82,7 @@ namespace BrideLio.Shared.Tree
          [ScriptMethod(ResponseFormat = ResponseFormat.Json)]
         public Dictionary<string, object> GetPickerData(int nodeId, string allowedExtensions,string allowedMediaTypes)
         {
+            Authorize();
             Dictionary<string, object> allData = new Dictionary<string,object>();
             if (nodeId == -1)
                 return allData;
@@ -166,6 +167,7 @@ namespace BrideLio.Shared.Tree
          [ScriptMethod(ResponseFormat = ResponseFormat.Json)]
          public Dictionary<string, object> CheckCreateData(int nodeId, int mediaTypeId)
          {
+             Authorize();
              //v4 - this check has to be done by hand because v4 keeps the state of the versionDate for the new media so that in Umbraco's Create Media wizzard
              //there is a check and based on the setting that has been made (in this case the selected media type) it will either show a grid 
              //with allowed medias - if the selected one is not allowed or direct create the new media.
@@ -195,6 +197,7 @@ namespace BrideLio.Shared.Tree
          [ScriptMethod(ResponseFormat = ResponseFormat.Json)]
         public Dictionary<string, string> GetEditorData(int nodeId, string cropPropertyAlias, string cropName, int thumbWidth, int thumbHeight)
         {
+            Authorize();
             XPathNodeIterator mediaIt = umbraco.library.GetMedia(nodeId, false);
 
             XDocument doc = XDocument.Parse(mediaIt.Current.OuterXml);
