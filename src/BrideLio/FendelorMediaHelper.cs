@@ -106,7 +106,7 @@ namespace BrideLio
                 string fileExtension = mediaFile.Substring(mediaFile.LastIndexOf(".") + 1);
                 string fileExtensionLower = fileExtension.ToLower();
 
-                if (",jpeg,jpg,gif,bmp,png,tiff,tif,".IndexOf("," + fileExtensionLower + ",") < 0)
+                if (FendelorConstants.IMAGETYPES.IndexOf("," + fileExtensionLower + ",") < 0)
                 {
                     switch (fileExtensionLower)
                     {
@@ -229,7 +229,7 @@ namespace BrideLio
 
         public static bool HasAllowedExtension(XElement mediaElement, string allowedExtensions)
         {
-            if (string.IsNullOrEmpty(allowedExtensions) || allowedExtensions == "all") 
+            if (string.IsNullOrEmpty(allowedExtensions) || allowedExtensions == FendelorConstants.ALLEXTENSIONS) 
                 return true;
 
             XElement mediaElementPath = GetFilePathElement(mediaElement);

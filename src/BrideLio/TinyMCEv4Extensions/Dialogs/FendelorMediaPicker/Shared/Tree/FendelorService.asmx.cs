@@ -148,7 +148,7 @@ namespace BrideLio.Shared.Tree
                             mediaItems.Add("mediaIcon", FendelorMediaHelper.GetMediaIcon(tempMedia));
                             mediaItems.Add("mediaLink", FendelorMediaHelper.GetMediaLink(tempMedia));
 
-                            mediaItems.Add("mediaImageTag", FendelorMediaHelper.ShowImage(mediaItems["mediaIcon"].ToString(), 100, 100, "mediaItem", "", "", mediaItems["mediaId"].ToString()));
+                            mediaItems.Add("mediaImageTag", FendelorMediaHelper.ShowImage(mediaItems["mediaIcon"].ToString(), FendelorConstants.IMAGEPREVIEWWIDTH_SELECT, FendelorConstants.IMAGEPREVIEWHEIGHT_SELECT, "mediaItem", "", "", mediaItems["mediaId"].ToString()));
 
                             mediaList.Add(mediaItems);
                         }
