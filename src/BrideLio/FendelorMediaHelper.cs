@@ -67,8 +67,7 @@ namespace BrideLio
                             cropDimension = cropDataSet.Descendants().Where(x => x.Name == "crop").FirstOrDefault();
                         }
 
-                        string cropDimensionAttr = cropDimension.Attribute("url").Value;
-                        return cropDimensionAttr;
+                        return cropDimension.Attribute("url").Value;
                     }
                 }
             }
@@ -299,13 +298,12 @@ namespace BrideLio
                 allMediaTypesAllowed += "," + mt.Text;
             }
 
-            allMediaTypesAllowed = allMediaTypesAllowed.TrimStart(',').Replace(",", " | "); ;
-            return allMediaTypesAllowed;
+            return allMediaTypesAllowed.TrimStart(',').Replace(",", " | ");
         }
 
         public static string GetAllowedMessageFolder()
         {
-            return String.Format("You can only select a folder.");
+            return "You can only select a folder.";
         }
 
         public static string GetAllowedMessageStructure(XElement mediaElement, int selectedMediaType)
@@ -353,10 +351,8 @@ namespace BrideLio
                 // Set the ImageHeight to the desired Height
                 newImageHeight *= ratio;
             }
-            string imageTag = "<img src=\"{0}\" width=\"{1}\" height=\"{2}\" border=\"0\" class=\"{3}\" id=\"{4}\" style=\"{5}\" nodeId=\"{6}\">";
-            imageTag = String.Format(imageTag, path, Math.Round(newImageWidth), Math.Round(newImageHeight), cssClass, id, style, nodeId);
-
-            return imageTag;
+            return String.Format("<img src=\"{0}\" width=\"{1}\" height=\"{2}\" border=\"0\" class=\"{3}\" id=\"{4}\" style=\"{5}\" nodeId=\"{6}\">",
+                path, Math.Round(newImageWidth), Math.Round(newImageHeight), cssClass, id, style, nodeId);
         }
     }
 }
