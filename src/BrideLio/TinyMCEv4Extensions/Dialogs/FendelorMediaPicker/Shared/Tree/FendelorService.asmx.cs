@@ -173,7 +173,7 @@ namespace BrideLio.Shared.Tree
              //with allowed medias - if the selected one is not allowed or direct create the new media.
              //
              //If we will rely on  native v4,because of cache it will check for old allowed content,
-             //that's why we've done this check by hand: using the fresh new australia media type
+             //that's why we've done this check by hand: using the fresh new media type
 
              string message = string.Empty;
              if (nodeId != -1)
