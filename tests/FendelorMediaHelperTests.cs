@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Xunit;
 
@@ -5,6 +6,14 @@ namespace BrideLio.Tests
 {
     public class FendelorMediaHelperTests
     {
+        /// <summary>
+        /// The test site's images are written before ShowImage reads them, even when no other test has used the site yet
+        /// </summary>
+        static FendelorMediaHelperTests()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(TestSite).TypeHandle);
+        }
+
         private static XElement Media(string alias, string file)
         {
             return XElement.Parse("<" + alias + " nodeTypeAlias='" + alias + "'>" + file + "</" + alias + ">");
